@@ -1370,10 +1370,9 @@ public class AnimalArk : Script
     void AddPetHealth(int health)
     {
 		int petHealth = Pet.Health;
-        // There is no cap here. At 190 health, the 20-point food gives 210. After that, neither
-        // the "< 200" nor the "== 200" branch of the food handlers matches, so nothing happens on
-        // select.
-        Pet.Health = petHealth + health;
+        // Health is capped at MaxHealth, so the food handlers' "== 200" branch still matches once
+        // the pet is full.
+        Pet.Health = Math.Min(petHealth + health, Pet.MaxHealth);
     }
 
 	private void Animals4FreeCheat()
