@@ -39,9 +39,9 @@ namespace GTA
 		// What was asked for in the last frame.
 		public static string HelpText;
 		public static List<string> Texts, Markers;
-		internal static string subtitle;
+		internal static string SubtitleText;
 		internal static int SubtitleUntil;
-		public static string Subtitle => GameTime < SubtitleUntil ? subtitle : null;
+		public static string Subtitle => GameTime < SubtitleUntil ? SubtitleText : null;
 
 		// On-screen keyboard status: 0 open, 1 confirmed, 2 cancelled (both for the frame after), 3 not active.
 		internal static int KeyboardStatus, KeyboardFrame;

@@ -116,7 +116,7 @@ namespace GTA
 
 		public static void ShowSubtitle(string message)
 		{
-			Host.subtitle = message;
+			Host.SubtitleText = message;
 			Host.SubtitleUntil = Host.GameTime + 2500;
 		}
 	}
