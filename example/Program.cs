@@ -78,10 +78,7 @@ static class Program
 		{
 			Console.WriteLine("exception: " + e);
 		}
-		foreach (string text in Host.Notifications)
-		{
-			Console.WriteLine("notification: " + text.Replace("\n", " / "));
-		}
+		Host.Notifications.ForEach(n => Console.WriteLine("notification: " + n.Replace("\n", " / ")));
 		Host.Speech.ForEach(s => Console.WriteLine("speech: " + s));
 		Host.Sounds.ForEach(s => Console.WriteLine("sound: " + s));
 		Host.Notifications.Clear();
