@@ -317,9 +317,9 @@ public class AnimalArk : Script
 				}
 		    	break;
 			case 1:
-				// This searches within 10 units of the player. Finding no ped shows a notice
-				// instead of giving a task.
-				Ped target = World.GetClosestPed(Game.Player.Character.Position, 10f);
+				// This searches within 10 units of the player, leaving out the player and the pet.
+				// Finding no ped shows a notice instead of giving a task.
+				Ped target = World.GetClosest<Ped>(Game.Player.Character.Position, World.GetNearbyPeds(Game.Player.Character, 10f).Where(ped => ped != Pet).ToArray());
 				if (target != null)
 				{
 					Pet.Task.FightAgainst(target);
@@ -1331,9 +1331,9 @@ public class AnimalArk : Script
         	IsCheatConsoleOpen = true;
         }
         
-        // This is parsed on every key press. Enum.Parse throws ArgumentException if the ini value
-        // is not a Keys member name. The default "O" comes from ParseSettings.
-        Keys interactionKey = (Keys)Enum.Parse(typeof(Keys), interKey);
+        // This is parsed on every key press, ignoring case. Enum.Parse throws ArgumentException if
+        // the ini value is not a Keys member name. The default "O" comes from ParseSettings.
+        Keys interactionKey = (Keys)Enum.Parse(typeof(Keys), interKey, true);
         
   		if (e.KeyCode == interactionKey && HasPet)
         {

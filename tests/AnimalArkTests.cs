@@ -263,7 +263,9 @@ public class AnimalArkTests
 		Assert.Contains("> Wait Here", Host.Texts);
 
 		GoTo(new Vector3(0f, 0f, 0f));
-		Press(Keys.Down, Keys.Return);
+		Press(Keys.Down, Keys.Down, Keys.Down, Keys.Return);
+		Assert.Equal(Player.Position, pet.Position);
+		Press(Keys.Up, Keys.Up, Keys.Return);
 		Assert.Contains("No nearby pedestrian found!", Host.Notifications);
 		Ped target = World.CreatePed("a_m_y_hipster_01", new Vector3(3f, 0f, 0f));
 		Press(Keys.Return);
@@ -271,8 +273,6 @@ public class AnimalArkTests
 
 		Press(Keys.Down, Keys.Return);
 		Assert.Contains("Health: 200", Host.Notifications);
-		Press(Keys.Down, Keys.Return);
-		Assert.Equal(Player.Position, pet.Position);
 	}
 
 	[Fact]

@@ -51,20 +51,22 @@ namespace GTA
 			Host.RenderingCamera = null;
 		}
 
-		public static Ped GetClosestPed(Vector3 position, float radius)
+		/// <summary>
+		/// The peds within radius of the given ped, leaving that ped out.
+		/// </summary>
+		public static Ped[] GetNearbyPeds(Ped ped, float radius)
 		{
-			return Closest<Ped>(position, radius);
+			return Host.Entities.OfType<Ped>().Where(e => e != ped && GetDistance(e.Position, ped.Position) <= radius).ToArray();
 		}
 
 		public static Vehicle GetClosestVehicle(Vector3 position, float radius)
 		{
-			return Closest<Vehicle>(position, radius);
+			return GetClosest(position, Host.Entities.OfType<Vehicle>().Where(e => GetDistance(e.Position, position) <= radius).ToArray());
 		}
 
-		static T Closest<T>(Vector3 position, float radius) where T : Entity
+		public static T GetClosest<T>(Vector3 position, params T[] spatials) where T : Entity
 		{
-			return Host.Entities.OfType<T>().Where(e => e != Host.Player.Character && GetDistance(e.Position, position) <= radius)
-				.OrderBy(e => GetDistance(e.Position, position)).FirstOrDefault();
+			return spatials.OrderBy(e => GetDistance(e.Position, position)).FirstOrDefault();
 		}
 
 		public static float GetDistance(Vector3 origin, Vector3 destination)
