@@ -332,8 +332,7 @@ public class AnimalArk : Script
 				}
 				break;
 			case 2:
-				int petHealth = Pet.Health;
-				UI.Notify("Health: " + petHealth);
+				UI.Notify("Health: " + Pet.Health);
 				break;
 			case 3:
 				// Tasks are cleared before the move so that a running task does not pull the pet
@@ -1291,14 +1290,13 @@ public class AnimalArk : Script
         {
         	if (e.KeyCode == Keys.Q && ShowcaseAnimal.Exists())
         	{
-        		// The += already writes the new heading, and the outer assignment writes it again.
-        		// The net effect is 10 degrees per press of Q. E turns 10 degrees the other way.
-        		ShowcaseAnimal.Heading = ShowcaseAnimal.Heading += 10;
+        		// Each press of Q turns the animal 10 degrees. E turns it 10 degrees the other way.
+        		ShowcaseAnimal.Heading += 10;
         	}
         	
         	if (e.KeyCode == Keys.E && ShowcaseAnimal.Exists())
         	{
-        		ShowcaseAnimal.Heading = ShowcaseAnimal.Heading -= 10;
+        		ShowcaseAnimal.Heading -= 10;
         	}
         	
         	if (e.KeyCode == Keys.Space && ShowcaseAnimal.Exists())
@@ -1363,16 +1361,14 @@ public class AnimalArk : Script
     {
         // This subtracts the price without any check of its own. Callers compare Money with the
         // price first.
-        int moneyTotal = Game.Player.Money;
-        Game.Player.Money = moneyTotal - price;
+        Game.Player.Money -= price;
     }
 
     void AddPetHealth(int health)
     {
-		int petHealth = Pet.Health;
         // Health is capped at MaxHealth, so the food handlers' "== 200" branch still matches once
         // the pet is full.
-        Pet.Health = Math.Min(petHealth + health, Pet.MaxHealth);
+        Pet.Health = Math.Min(Pet.Health + health, Pet.MaxHealth);
     }
 
 	private void Animals4FreeCheat()
