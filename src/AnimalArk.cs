@@ -759,9 +759,9 @@ public class AnimalArk : Script
 		Vector3 spawnAnimalLocation = new Vector3(551.305f, 2806.275f, 42.239f);
         // The spawn point is dropped to ground height so that models of different heights all
         // stand on the floor.
-        float groundHeightGet = World.GetGroundHeight(spawnAnimalLocation);
-        Vector3 groundHeightResult = new Vector3(spawnAnimalLocation.X, spawnAnimalLocation.Y, groundHeightGet);
-		ShowcaseAnimal = World.CreatePed(Model, groundHeightResult);
+        float groundHeight = World.GetGroundHeight(spawnAnimalLocation);
+        Vector3 groundPosition = new Vector3(spawnAnimalLocation.X, spawnAnimalLocation.Y, groundHeight);
+		ShowcaseAnimal = World.CreatePed(Model, groundPosition);
 		ShowcaseAnimal.Heading = 336.882f;
 		// The camera and the shopkeeper are re-aimed at the new ped, because the old target was
 		// just deleted.
